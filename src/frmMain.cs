@@ -95,7 +95,7 @@ namespace ZipCompress
 		private static extern int lstrlenW([In,Out] IntPtr lpString);
 
 
-		[DllImportAttribute("kernel32.dll", CharSet = CharSet.Auto)]
+		[DllImportAttribute("kernel32.dll", CharSet = CharSet.Unicode)]
 
 		private static extern int lstrcpyW(string lpString1,[In,Out] IntPtr lpString2);
 

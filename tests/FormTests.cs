@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
+using Timer = System.Windows.Forms.Timer;
 using Xunit;
 
 namespace ZipCompress.Tests
@@ -117,6 +120,17 @@ namespace ZipCompress.Tests
 			((Button)form.Controls[button]).PerformClick();
 		}
 
+		/// <summary>
+		/// Starts the built program with mono, as the README does, with the four fields after its path.
+		/// </summary>
+		private static Process StartProgram(params string[] fields)
+		{
+			string program = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ZipCompress.exe");
+			var startInfo = new ProcessStartInfo("mono", "\"" + program + "\" \"" + string.Join("\" \"", fields) + "\"");
+			startInfo.UseShellExecute = false;
+			return Process.Start(startInfo);
+		}
+
 		[Fact]
 		public void NewFormOpensInManualModeAndCloseClosesIt()
 		{
@@ -202,6 +216,43 @@ namespace ZipCompress.Tests
 				Assert.Equal("圧縮するフォルダが指定されていません。", dialogs.Texts[1]);
 			}
 			form.Close();
+		}
+	
+		[Fact]
+		public void KeywordOnTheCommandLineZipsTheFolderAndDeletesIt()
+		{
+			string source = NewFolder("src", "a.txt", "sub/b.txt");
+			string zip = Path.Combine(Path.GetDirectoryName(source), "Out.zip");
+			using (Process program = StartProgram("photomaster", zip, source + "/", "2"))
+			{
+				for (int i = 0; i < 600 && Directory.Exists(source); i++)
+				{
+					Thread.Sleep(100);
+				}
+				program.Kill();
+			}
+			Assert.False(Directory.Exists(source));
+			using (var archive = new ZipArchive(File.OpenRead(zip)))
+			{
+				Assert.Equal(new[] { "Out/a.txt", "Out/sub/", "Out/sub/b.txt" }, archive.Entries.Select(e => e.FullName).OrderBy(n => n, StringComparer.Ordinal));
+				Assert.EndsWith("sub/b.txt", new StreamReader(archive.GetEntry("Out/sub/b.txt").Open()).ReadToEnd());
+			}
+			Directory.Delete(Path.GetDirectoryName(source), true);
+		}
+
+		[Fact]
+		public void AnotherKeywordOpensTheWindowInManualMode()
+		{
+			string source = NewFolder("src", "a.txt");
+			string zip = Path.Combine(Path.GetDirectoryName(source), "Out.zip");
+			using (Process program = StartProgram("other", zip, source + "/", "1"))
+			{
+				Assert.False(program.WaitForExit(5000));
+				program.Kill();
+			}
+			Assert.False(File.Exists(zip));
+			Assert.True(Directory.Exists(source));
+			Directory.Delete(Path.GetDirectoryName(source), true);
 		}
 	}
 }
