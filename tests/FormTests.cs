@@ -217,7 +217,7 @@ namespace ZipCompress.Tests
 			}
 			form.Close();
 		}
-	
+
 		[Fact]
 		public void KeywordOnTheCommandLineZipsTheFolderAndDeletesIt()
 		{
