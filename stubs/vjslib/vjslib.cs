@@ -114,14 +114,9 @@ namespace java.io
 		/// </summary>
 		public int read(sbyte[] b, int off, int len)
 		{
-			byte[] buffer = new byte[len];
-			int count = this.stream.Read(buffer, 0, len);
-			if (count == 0 && len > 0)
-			{
-				return -1;
-			}
-			Buffer.BlockCopy(buffer, 0, b, off, count);
-			return count;
+			// The runtime lets an sbyte[] be used as the byte[] with the same bits, so no copy is made.
+			int count = this.stream.Read((byte[])(object)b, off, len);
+			return count == 0 && len > 0 ? -1 : count;
 		}
 
 		public void close()
@@ -163,14 +158,12 @@ namespace java.util.zip
 
 	public class ZipOutputStream
 	{
-		private java.io.FileOutputStream output;
 		private ZipArchive archive;
 		private ZipArchiveEntry archiveEntry;
 		private Stream entryStream;
 
 		public ZipOutputStream(java.io.FileOutputStream output)
 		{
-			this.output = output;
 			this.archive = new ZipArchive(output.stream, ZipArchiveMode.Create);
 		}
 
@@ -190,9 +183,7 @@ namespace java.util.zip
 			{
 				this.entryStream = this.archiveEntry.Open();
 			}
-			byte[] buffer = new byte[len];
-			Buffer.BlockCopy(b, off, buffer, 0, len);
-			this.entryStream.Write(buffer, 0, len);
+			this.entryStream.Write((byte[])(object)b, off, len);
 		}
 
 		public void closeEntry()
@@ -206,13 +197,12 @@ namespace java.util.zip
 		}
 
 		/// <summary>
-		/// Writes the archive's directory and closes the file under it.
+		/// Writes the archive's directory; the archive closes the file under it.
 		/// </summary>
 		public void close()
 		{
 			this.closeEntry();
 			this.archive.Dispose();
-			this.output.close();
 		}
 	}
 }
