@@ -670,7 +670,8 @@ namespace ZipCompress
 
 		/// <summary>
 		/// When FlagDeleteSrcFolder is true, the source folder is removed after the archive is
-		/// closed. A missing source folder or an empty one returns without creating an archive.
+		/// closed, unless the run was cancelled. A missing source folder or an empty one returns
+		/// without creating an archive.
 		/// </summary>
 		private void ZipCompress(bool FlagDeleteSrcFolder)
 		{
@@ -767,9 +768,10 @@ namespace ZipCompress
 							text = text.Substring(this.strPathSeparatorChar.Length);
 						}
 
-						// Every entry is nested under a folder named after the archive. For
-						// example, Out.zip gives "Out\x\y.jpg".
-						text = fileNameWithoutExtension + this.strPathSeparatorChar + text;
+						// Every entry is nested under a folder named after the archive, with the
+						// forward slashes that zip entry names use. For example, Out.zip gives
+						// "Out/x/y.jpg".
+						text = (fileNameWithoutExtension + this.strPathSeparatorChar + text).Replace(this.strPathSeparatorChar, "/");
 
 						ZipEntry zipEntry = new ZipEntry(text);
 
@@ -846,7 +848,7 @@ namespace ZipCompress
 				try
 				{
 
-					if (FlagDeleteSrcFolder)
+					if (FlagDeleteSrcFolder && !this.FlagBreak)
 					{
 
 						// 圧縮フォルダの削除
@@ -1315,7 +1317,7 @@ namespace ZipCompress
 					return;
 				}
 
-				this.lblSelectedFolderPath.Text = this.lblSelectedFolderPath.Text + Environment.NewLine + "zipファイルパス：" + Environment.NewLine + this.zipFile;
+				this.lblSelectedFolderPath.Text = "圧縮するフォルダ：" + Environment.NewLine + this.emSrcFolderPath + Environment.NewLine + "zipファイルパス：" + Environment.NewLine + this.zipFile;
 
 				// The progress controls are shown only for the length of the synchronous
 				// ZipCompress call.

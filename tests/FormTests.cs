@@ -241,6 +241,43 @@ namespace ZipCompress.Tests
 		}
 
 		[Fact]
+		public void CancelInAnAutomaticRunKeepsTheSourceFolder()
+		{
+			string source = NewFolder("src", "a.txt", "b.txt", "c.txt");
+			string zip = Path.Combine(Path.GetDirectoryName(source), "Out.zip");
+			var form = new frmMain();
+			// What the constructor sets from a command line with the keyword.
+			form.zipFile = zip;
+			form.emSrcFolderPath = source + "/";
+			form.TotalFileNum = 3;
+			typeof(frmMain).GetField("blnBootFromPhotomaster", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, true);
+			typeof(frmMain).GetMethod("ControlVisibleChange", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { true });
+			var cancel = new Timer();
+			cancel.Interval = 1;
+			cancel.Tick += (sender, e) =>
+			{
+				if ("1/3".Equals(form.Controls["Label1"].Text))
+				{
+					cancel.Stop();
+					Click(form, "btnCancel");
+				}
+			};
+			using (var dialogs = new Dialogs(Ok))
+			{
+				cancel.Start();
+				form.Show();
+				while (!form.IsDisposed)
+				{
+					Application.DoEvents();
+				}
+				Assert.Equal(new[] { "中断されました。" }, dialogs.Texts);
+			}
+			Assert.True(Directory.Exists(source));
+			Assert.False(File.Exists(zip));
+			Directory.Delete(Path.GetDirectoryName(source), true);
+		}
+
+		[Fact]
 		public void AnotherKeywordOpensTheWindowInManualMode()
 		{
 			string source = NewFolder("src", "a.txt");
