@@ -121,6 +121,24 @@ namespace ZipCompress.Tests
 		}
 
 		/// <summary>
+		/// Clicks キャンセル once the counter shows the first file, from the DoEvents of the compression loop.
+		/// </summary>
+		private static void CancelAfterTheFirstFile(frmMain form)
+		{
+			var cancel = new Timer();
+			cancel.Interval = 1;
+			cancel.Tick += (sender, e) =>
+			{
+				if (form.Controls["Label1"].Text.StartsWith("1/"))
+				{
+					cancel.Stop();
+					Click(form, "btnCancel");
+				}
+			};
+			cancel.Start();
+		}
+
+		/// <summary>
 		/// Starts the built program with mono, as the README does, with the four fields after its path.
 		/// </summary>
 		private static Process StartProgram(params string[] fields)
@@ -181,17 +199,8 @@ namespace ZipCompress.Tests
 		{
 			string source = NewFolder("src", "a.txt", "b.txt", "c.txt");
 			frmMain form = ShowForm();
-			var cancel = new Timer();
-			cancel.Interval = 1;
-			cancel.Tick += (sender, e) =>
-			{
-				if (form.Controls["btnCancel"].Visible)
-				{
-					cancel.Stop();
-					Click(form, "btnCancel");
-				}
-			};
-			using (var dialogs = new Dialogs(SelectFolder(source), dialog => { cancel.Start(); Ok(dialog); }, Ok))
+			CancelAfterTheFirstFile(form);
+			using (var dialogs = new Dialogs(SelectFolder(source), Ok, Ok))
 			{
 				Click(form, "btnFolderSelect");
 				Click(form, "btnCompress");
@@ -252,19 +261,9 @@ namespace ZipCompress.Tests
 			form.TotalFileNum = 3;
 			typeof(frmMain).GetField("blnBootFromPhotomaster", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, true);
 			typeof(frmMain).GetMethod("ControlVisibleChange", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { true });
-			var cancel = new Timer();
-			cancel.Interval = 1;
-			cancel.Tick += (sender, e) =>
-			{
-				if ("1/3".Equals(form.Controls["Label1"].Text))
-				{
-					cancel.Stop();
-					Click(form, "btnCancel");
-				}
-			};
+			CancelAfterTheFirstFile(form);
 			using (var dialogs = new Dialogs(Ok))
 			{
-				cancel.Start();
 				form.Show();
 				while (!form.IsDisposed)
 				{
