@@ -586,7 +586,7 @@ namespace ZipCompress
 
 			FileInfo[] files = directoryInfo.GetFiles();
 
-			for (int i = 0; i < System.Convert.ToInt32(files.Length); i++)
+			for (int i = 0; i < files.Length; i++)
 			{
 
 				this.rVal.Add(files[i].FullName);
@@ -594,7 +594,7 @@ namespace ZipCompress
 
 			DirectoryInfo[] directories = directoryInfo.GetDirectories();
 
-			for (int i = 0; i < System.Convert.ToInt32(directories.Length); i++)
+			for (int i = 0; i < directories.Length; i++)
 			{
 
 				string str = directories[i].FullName;
@@ -649,7 +649,7 @@ namespace ZipCompress
 		private void ControlVisibleChange(bool blnWk)
 		{
 
-			this.btnCompress.Visible = blnWk ? false : true;
+			this.btnCompress.Visible = !blnWk;
 
 			this.lblMessage.Visible = blnWk;
 
@@ -662,9 +662,9 @@ namespace ZipCompress
 			this.btnCancel.Visible = blnWk;
 
 			// 閉じるボタンと圧縮フォルダ選択は逆にする
-			this.btnClose.Visible = blnWk ? false : true;
+			this.btnClose.Visible = !blnWk;
 
-			this.btnFolderSelect.Visible = blnWk ? false : true;
+			this.btnFolderSelect.Visible = !blnWk;
 		}
 
 
@@ -815,7 +815,7 @@ namespace ZipCompress
 							}
 
 
-							string text2 = System.Convert.ToString(num) + "/" + System.Convert.ToString(this.TotalFileNum);
+							string text2 = num + "/" + this.TotalFileNum;
 
 							this.Label1.Text = text2;
 						}
@@ -1004,10 +1004,10 @@ namespace ZipCompress
 
 			FileInfo[] files = hDirectoryInfo.GetFiles();
 
-			for (int i = 0; i < System.Convert.ToInt32(files.Length); i++)
+			for (int i = 0; i < files.Length; i++)
 			{
 
-				if (((files[i].Attributes & FileAttributes.ReadOnly).Equals(FileAttributes.ReadOnly)))
+				if ((files[i].Attributes & FileAttributes.ReadOnly).Equals(FileAttributes.ReadOnly))
 				{
 
 					files[i].Attributes = FileAttributes.Normal;
@@ -1016,7 +1016,7 @@ namespace ZipCompress
 
 			DirectoryInfo[] directories = hDirectoryInfo.GetDirectories();
 
-			for (int i = 0; i < System.Convert.ToInt32(directories.Length); i++)
+			for (int i = 0; i < directories.Length; i++)
 			{
 
 				frmMain.DeleteDirectory(directories[i]);
@@ -1141,7 +1141,7 @@ namespace ZipCompress
 				num += array2.Length;
 			}
 
-			for (int i = 0; i < System.Convert.ToInt32(array.Length); i++)
+			for (int i = 0; i < array.Length; i++)
 			{
 
 				array2 = System.IO.Directory.GetFiles(array[i], "*", System.IO.SearchOption.TopDirectoryOnly);
