@@ -12,10 +12,6 @@ using System.Runtime.InteropServices;
 
 using System.Windows.Forms;
 
-using com.ms.vjsharp.lang;
-
-using com.ms.vjsharp.util;
-
 using java.text;
 
 using java.util.zip;
@@ -105,7 +101,7 @@ namespace ZipCompress
 
 			this.InitializeComponent();
 
-			this.strPathSeparatorChar = StringImpl.valueOf(System.IO.Path.DirectorySeparatorChar);
+			this.strPathSeparatorChar = System.IO.Path.DirectorySeparatorChar.ToString();
 
 			// This must run before ControlVisibleChange, because it also fills zipFile,
 			// emSrcFolderPath and TotalFileNum for the automatic run.
@@ -623,7 +619,7 @@ namespace ZipCompress
 			long result;
 			unchecked
 			{
-				result = Utilities.doubleToLong(num);
+				result = (long)num;
 			}
 
 			return result;

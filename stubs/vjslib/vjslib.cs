@@ -6,44 +6,6 @@ using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 
-namespace com.ms.vjsharp.lang
-{
-	public class StringImpl
-	{
-		public static string valueOf(char c)
-		{
-			return c.ToString();
-		}
-	}
-}
-
-namespace com.ms.vjsharp.util
-{
-	public class Utilities
-	{
-		/// <summary>
-		/// Java's (long) cast: NaN gives 0, out-of-range values give the nearest bound, others are
-		/// truncated toward zero.
-		/// </summary>
-		public static long doubleToLong(double d)
-		{
-			if (Double.IsNaN(d))
-			{
-				return 0;
-			}
-			if (d >= 9223372036854775807.0)
-			{
-				return Int64.MaxValue;
-			}
-			if (d <= -9223372036854775808.0)
-			{
-				return Int64.MinValue;
-			}
-			return (long)d;
-		}
-	}
-}
-
 namespace java.lang
 {
 	public class Integer
