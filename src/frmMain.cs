@@ -230,9 +230,7 @@ namespace ZipCompress
 										else
 										{
 
-											string text2 = commandLine.Substring(0, num2);
-
-											this.zipFile = text2;
+											this.zipFile = commandLine.Substring(0, num2);
 
 											// The string still starts inside the zip path, so this
 											// finds the zip path's closing quote again before
@@ -271,9 +269,7 @@ namespace ZipCompress
 													else
 													{
 
-														text = commandLine.Substring(0, num2);
-
-														this.emSrcFolderPath = text;
+														this.emSrcFolderPath = commandLine.Substring(0, num2);
 
 														num2 = commandLine.IndexOf("\"");
 
@@ -309,11 +305,9 @@ namespace ZipCompress
 																else
 																{
 
-																	text = commandLine.Substring(0, num2);
-
 																	// Parsing happens inside the try, so a non-numeric
 																	// count ends up in the catch and returns false.
-																	this.TotalFileNum = java.lang.Integer.parseInt(text);
+																	this.TotalFileNum = java.lang.Integer.parseInt(commandLine.Substring(0, num2));
 
 																	result = true;
 																}
@@ -349,14 +343,10 @@ namespace ZipCompress
 		private string GetStrFromBufferA(string sz)
 		{
 
-			string result = null;
-
 			if (sz.IndexOf('\0') != -1)
 			{
 
-				result = sz.Substring(0, sz.IndexOf('\0'));
-
-				return result;
+				return sz.Substring(0, sz.IndexOf('\0'));
 			}
 
 
@@ -593,10 +583,7 @@ namespace ZipCompress
 			for (int i = 0; i < directories.Length; i++)
 			{
 
-				string str = directories[i].FullName;
-				string str2 = str + this.strPathSeparatorChar;
-
-				this.rVal.Add(str2);
+				this.rVal.Add(directories[i].FullName + this.strPathSeparatorChar);
 
 				this.getFolderFileList(directories[i].FullName);
 			}
@@ -616,13 +603,7 @@ namespace ZipCompress
 
 			double num = ((System.Convert.ToDouble(dt.ToUniversalTime().Ticks) - 621355968000000000) / 10000);
 
-			long result;
-			unchecked
-			{
-				result = (long)num;
-			}
-
-			return result;
+			return unchecked((long)num);
 		}
 
 
@@ -686,8 +667,6 @@ namespace ZipCompress
 
 			java.io.FileInputStream fileInputStream = null;
 
-			string emSrcFolderPath = this.emSrcFolderPath;
-
 			// Set before the loop so the clamped Value updates below stay inside the range.
 			this.ProgressBar1.Maximum = this.TotalFileNum;
 
@@ -696,10 +675,10 @@ namespace ZipCompress
 
 				this.rVal = new ArrayList();
 
-				if (System.IO.Directory.Exists(emSrcFolderPath))
+				if (System.IO.Directory.Exists(this.emSrcFolderPath))
 				{
 
-					this.getFolderFileList(emSrcFolderPath);
+					this.getFolderFileList(this.emSrcFolderPath);
 
 					if (this.rVal.Count > 0)
 					{
@@ -712,7 +691,7 @@ namespace ZipCompress
 					{
 
 						// Empty folder: nothing is archived and the method returns.
-						this.rVal.Add(emSrcFolderPath);
+						this.rVal.Add(this.emSrcFolderPath);
 
 						// フォルダ下にファイルもしくはフォルダが存在しない場合は処理終了
 						return;
@@ -731,14 +710,9 @@ namespace ZipCompress
 
 				for (int i = 0; i < this.rVal.Count; i++)
 				{
-					string str2;
+					string str = System.Convert.ToString(this.rVal[i]);
 
-					string str = str2 = System.Convert.ToString(this.rVal[i]);
-
-					if (str2 == String.Empty)
-					{
-					}
-					else
+					if (str != String.Empty)
 					{
 
 						string text;  // zipファイル内のファイル名
@@ -752,7 +726,7 @@ namespace ZipCompress
 
 							// Gives the path relative to the source folder. For source C:\A\ and
 							// file C:\A\x\y.jpg this yields "x\y.jpg".
-							text = str.Remove(0, emSrcFolderPath.Length);
+							text = str.Remove(0, this.emSrcFolderPath.Length);
 						}
 
 
@@ -783,9 +757,7 @@ namespace ZipCompress
 						if (!this.strPathSeparatorChar.Equals(str.Substring(str.Length - this.strPathSeparatorChar.Length)))
 						{
 
-							sbyte[] array = null;
-
-							array = new sbyte[8191];
+							sbyte[] array = new sbyte[8191];
 
 							fileInputStream = new java.io.FileInputStream(str);
 
@@ -811,9 +783,7 @@ namespace ZipCompress
 							}
 
 
-							string text2 = num + "/" + this.TotalFileNum;
-
-							this.Label1.Text = text2;
+							this.Label1.Text = num + "/" + this.TotalFileNum;
 						}
 
 						zipOutputStream.closeEntry();
@@ -848,7 +818,7 @@ namespace ZipCompress
 					{
 
 						// 圧縮フォルダの削除
-						frmMain.DeleteDirectory(emSrcFolderPath);
+						frmMain.DeleteDirectory(this.emSrcFolderPath);
 					}
 				}
 				catch (System.Exception ex)
@@ -880,8 +850,6 @@ namespace ZipCompress
 				}
 
 				// ファイルサイズ取得
-				string str3 = this.zipFile;
-
 				string text3 = String.Empty;
 
 				DecimalFormat decimalFormat = new DecimalFormat("#####0.00");
@@ -889,7 +857,7 @@ namespace ZipCompress
 				try
 				{
 
-					var fileInfo = new FileInfo(str3);
+					var fileInfo = new FileInfo(this.zipFile);
 
 					// Integer division happens before the conversion to float, so the byte count
 					// is truncated to whole KB. For example, 5,000,000 bytes gives 4882 KB, which
@@ -901,9 +869,7 @@ namespace ZipCompress
 					if (num3 >= 1024f)
 					{
 
-						float num4 = num3 / 1024f;
-
-						text3 = decimalFormat.format(num4) + "MB";
+						text3 = decimalFormat.format(num3 / 1024f) + "MB";
 					}
 				}
 				catch (System.Exception)
@@ -1042,11 +1008,9 @@ namespace ZipCompress
 		private bool IsDriveReady(string TargetDirPath)
 		{
 
-			string str;
+			string str2 = TargetDirPath;
 
-			string str2 = (str = TargetDirPath);
-
-			if (!str.Substring(str.Length - this.strPathSeparatorChar.Length, this.strPathSeparatorChar.Length).Equals(this.strPathSeparatorChar))
+			if (!str2.Substring(str2.Length - this.strPathSeparatorChar.Length, this.strPathSeparatorChar.Length).Equals(this.strPathSeparatorChar))
 			{
 
 				str2 = str2 + this.strPathSeparatorChar;
