@@ -46,7 +46,7 @@ namespace ZipCompress
 		/// Archive work list: full file paths, plus folder paths that end with the separator so the
 		/// zip loop can tell folders from files.
 		/// </summary>
-		public ArrayList rVal;
+		public ArrayList fileList;
 
 		public string strPathSeparatorChar;
 
@@ -131,11 +131,11 @@ namespace ZipCompress
 
 			IntPtr intPtr = frmMain.GetCommandLineW();
 
-			int num = frmMain.lstrlenW(intPtr);
+			int length = frmMain.lstrlenW(intPtr);
 
 			// The buffer holds more characters than the command line plus its terminator. The
 			// padding nulls are cut off by GetStrFromBufferA below.
-			string commandLine = new string('\0', (num + 1) * 2);
+			string commandLine = new string('\0', (length + 1) * 2);
 
 			frmMain.lstrcpyW(commandLine,intPtr);
 
@@ -146,9 +146,9 @@ namespace ZipCompress
 			try
 			{
 
-				int num2 = commandLine.IndexOf("\"", 0);
+				int quoteIndex = commandLine.IndexOf("\"", 0);
 
-				if (num2 == -1)
+				if (quoteIndex == -1)
 				{
 
 					result = false;
@@ -158,11 +158,11 @@ namespace ZipCompress
 
 					// Drops everything up to and including the opening quote of the program path.
 					// The next quote found is its closing quote.
-					commandLine = commandLine.Substring(num2 + 1);
+					commandLine = commandLine.Substring(quoteIndex + 1);
 
-					num2 = commandLine.IndexOf("\"", 0);
+					quoteIndex = commandLine.IndexOf("\"", 0);
 
-					if (num2 == -1)
+					if (quoteIndex == -1)
 					{
 
 						result = false;
@@ -170,11 +170,11 @@ namespace ZipCompress
 					else
 					{
 
-						commandLine = commandLine.Substring(num2 + 1);
+						commandLine = commandLine.Substring(quoteIndex + 1);
 
-						num2 = commandLine.IndexOf("\"");
+						quoteIndex = commandLine.IndexOf("\"");
 
-						if (num2 == -1)
+						if (quoteIndex == -1)
 						{
 
 							result = false;
@@ -182,11 +182,11 @@ namespace ZipCompress
 						else
 						{
 
-							commandLine = commandLine.Substring(num2 + 1);
+							commandLine = commandLine.Substring(quoteIndex + 1);
 
-							num2 = commandLine.IndexOf("\"");
+							quoteIndex = commandLine.IndexOf("\"");
 
-							if (num2 == -1)
+							if (quoteIndex == -1)
 							{
 
 								result = false;
@@ -196,9 +196,9 @@ namespace ZipCompress
 
 								// The fourth quote opens the keyword, so the text up to the next
 								// quote is the keyword itself.
-								string text = commandLine.Substring(0, num2);
+								string keyword = commandLine.Substring(0, quoteIndex);
 
-								if (!text.ToUpper().Equals("PHOTOMASTER"))
+								if (!keyword.ToUpper().Equals("PHOTOMASTER"))
 								{
 
 									result = false;
@@ -206,11 +206,11 @@ namespace ZipCompress
 								else
 								{
 
-									commandLine = commandLine.Substring(num2 + 1);
+									commandLine = commandLine.Substring(quoteIndex + 1);
 
-									num2 = commandLine.IndexOf("\"");
+									quoteIndex = commandLine.IndexOf("\"");
 
-									if (num2 == -1)
+									if (quoteIndex == -1)
 									{
 
 										result = false;
@@ -218,11 +218,11 @@ namespace ZipCompress
 									else
 									{
 
-										commandLine = commandLine.Substring(num2 + 1);
+										commandLine = commandLine.Substring(quoteIndex + 1);
 
-										num2 = commandLine.IndexOf("\"");
+										quoteIndex = commandLine.IndexOf("\"");
 
-										if (num2 == -1)
+										if (quoteIndex == -1)
 										{
 
 											result = false;
@@ -230,14 +230,14 @@ namespace ZipCompress
 										else
 										{
 
-											this.zipFile = commandLine.Substring(0, num2);
+											this.zipFile = commandLine.Substring(0, quoteIndex);
 
 											// The string still starts inside the zip path, so this
 											// finds the zip path's closing quote again before
 											// moving on to the next field.
-											num2 = commandLine.IndexOf("\"");
+											quoteIndex = commandLine.IndexOf("\"");
 
-											if (num2 == -1)
+											if (quoteIndex == -1)
 											{
 
 												result = false;
@@ -245,11 +245,11 @@ namespace ZipCompress
 											else
 											{
 
-												commandLine = commandLine.Substring(num2 + 1);
+												commandLine = commandLine.Substring(quoteIndex + 1);
 
-												num2 = commandLine.IndexOf("\"");
+												quoteIndex = commandLine.IndexOf("\"");
 
-												if (num2 == -1)
+												if (quoteIndex == -1)
 												{
 
 													result = false;
@@ -257,11 +257,11 @@ namespace ZipCompress
 												else
 												{
 
-													commandLine = commandLine.Substring(num2 + 1);
+													commandLine = commandLine.Substring(quoteIndex + 1);
 
-													num2 = commandLine.IndexOf("\"");
+													quoteIndex = commandLine.IndexOf("\"");
 
-													if (num2 == -1)
+													if (quoteIndex == -1)
 													{
 
 														result = false;
@@ -269,11 +269,11 @@ namespace ZipCompress
 													else
 													{
 
-														this.emSrcFolderPath = commandLine.Substring(0, num2);
+														this.emSrcFolderPath = commandLine.Substring(0, quoteIndex);
 
-														num2 = commandLine.IndexOf("\"");
+														quoteIndex = commandLine.IndexOf("\"");
 
-														if (num2 == -1)
+														if (quoteIndex == -1)
 														{
 
 															result = false;
@@ -281,11 +281,11 @@ namespace ZipCompress
 														else
 														{
 
-															commandLine = commandLine.Substring(num2 + 1);
+															commandLine = commandLine.Substring(quoteIndex + 1);
 
-															num2 = commandLine.IndexOf("\"");
+															quoteIndex = commandLine.IndexOf("\"");
 
-															if (num2 == -1)
+															if (quoteIndex == -1)
 															{
 
 																result = false;
@@ -293,11 +293,11 @@ namespace ZipCompress
 															else
 															{
 
-																commandLine = commandLine.Substring(num2 + 1);
+																commandLine = commandLine.Substring(quoteIndex + 1);
 
-																num2 = commandLine.IndexOf("\"");
+																quoteIndex = commandLine.IndexOf("\"");
 
-																if (num2 == -1)
+																if (quoteIndex == -1)
 																{
 
 																	result = false;
@@ -307,7 +307,7 @@ namespace ZipCompress
 
 																	// Parsing happens inside the try, so a non-numeric
 																	// count ends up in the catch and returns false.
-																	this.TotalFileNum = java.lang.Integer.parseInt(commandLine.Substring(0, num2));
+																	this.TotalFileNum = java.lang.Integer.parseInt(commandLine.Substring(0, quoteIndex));
 
 																	result = true;
 																}
@@ -575,7 +575,7 @@ namespace ZipCompress
 			for (int i = 0; i < files.Length; i++)
 			{
 
-				this.rVal.Add(files[i].FullName);
+				this.fileList.Add(files[i].FullName);
 			}
 
 			DirectoryInfo[] directories = directoryInfo.GetDirectories();
@@ -583,7 +583,7 @@ namespace ZipCompress
 			for (int i = 0; i < directories.Length; i++)
 			{
 
-				this.rVal.Add(directories[i].FullName + this.strPathSeparatorChar);
+				this.fileList.Add(directories[i].FullName + this.strPathSeparatorChar);
 
 				this.getFolderFileList(directories[i].FullName);
 			}
@@ -601,9 +601,9 @@ namespace ZipCompress
 		private long toEpochTime(DateTime dt)
 		{
 
-			double num = ((System.Convert.ToDouble(dt.ToUniversalTime().Ticks) - 621355968000000000) / 10000);
+			double milliseconds = ((System.Convert.ToDouble(dt.ToUniversalTime().Ticks) - 621355968000000000) / 10000);
 
-			return unchecked((long)num);
+			return unchecked((long)milliseconds);
 		}
 
 
@@ -655,9 +655,9 @@ namespace ZipCompress
 
 			this.FlagBreak = false;
 
-			bool flag = false;
+			bool hasItems = false;
 
-			int num = 0;
+			int fileCount = 0;
 
 			string fileNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(this.zipFile);
 
@@ -673,17 +673,17 @@ namespace ZipCompress
 			try
 			{
 
-				this.rVal = new ArrayList();
+				this.fileList = new ArrayList();
 
 				if (System.IO.Directory.Exists(this.emSrcFolderPath))
 				{
 
 					this.getFolderFileList(this.emSrcFolderPath);
 
-					if (this.rVal.Count > 0)
+					if (this.fileList.Count > 0)
 					{
 
-						flag = true;
+						hasItems = true;
 
 						// フォルダ下にファイルもしくはフォルダが存在していれば
 					}
@@ -691,7 +691,7 @@ namespace ZipCompress
 					{
 
 						// Empty folder: nothing is archived and the method returns.
-						this.rVal.Add(this.emSrcFolderPath);
+						this.fileList.Add(this.emSrcFolderPath);
 
 						// フォルダ下にファイルもしくはフォルダが存在しない場合は処理終了
 						return;
@@ -708,82 +708,82 @@ namespace ZipCompress
 
 				zipOutputStream = new ZipOutputStream(fileOutputStream);
 
-				for (int i = 0; i < this.rVal.Count; i++)
+				for (int i = 0; i < this.fileList.Count; i++)
 				{
-					string str = System.Convert.ToString(this.rVal[i]);
+					string path = System.Convert.ToString(this.fileList[i]);
 
-					if (str != String.Empty)
+					if (path != String.Empty)
 					{
 
-						string text;  // zipファイル内のファイル名
-						if (!flag)
+						string entryName;  // zipファイル内のファイル名
+						if (!hasItems)
 						{
 
-							text = System.IO.Path.GetFileName(str);
+							entryName = System.IO.Path.GetFileName(path);
 						}
 						else
 						{
 
 							// Gives the path relative to the source folder. For source C:\A\ and
 							// file C:\A\x\y.jpg this yields "x\y.jpg".
-							text = str.Remove(0, this.emSrcFolderPath.Length);
+							entryName = path.Remove(0, this.emSrcFolderPath.Length);
 						}
 
 
 						// Strips a leading separator so the prefix join below does not create an
 						// empty path segment.
-						if (this.strPathSeparatorChar.Equals(text.Substring(0, this.strPathSeparatorChar.Length)))
+						if (this.strPathSeparatorChar.Equals(entryName.Substring(0, this.strPathSeparatorChar.Length)))
 						{
 
-							text = text.Substring(this.strPathSeparatorChar.Length);
+							entryName = entryName.Substring(this.strPathSeparatorChar.Length);
 						}
 
 						// Every entry is nested under a folder named after the archive, with the
 						// forward slashes that zip entry names use. For example, Out.zip gives
 						// "Out/x/y.jpg".
-						text = (fileNameWithoutExtension + this.strPathSeparatorChar + text).Replace(this.strPathSeparatorChar, "/");
+						entryName = (fileNameWithoutExtension + this.strPathSeparatorChar + entryName).Replace(this.strPathSeparatorChar, "/");
 
-						ZipEntry zipEntry = new ZipEntry(text);
+						ZipEntry zipEntry = new ZipEntry(entryName);
 
 						// 8 is the DEFLATED method in java.util.zip.
 						zipEntry.setMethod(8);
 
-						zipEntry.setTime(this.toEpochTime(System.IO.File.GetLastWriteTime(str)));
+						zipEntry.setTime(this.toEpochTime(System.IO.File.GetLastWriteTime(path)));
 
 						zipOutputStream.putNextEntry(zipEntry);
 
 						// Paths ending with the separator are directory entries and carry no data,
 						// so only files are read and counted.
-						if (!this.strPathSeparatorChar.Equals(str.Substring(str.Length - this.strPathSeparatorChar.Length)))
+						if (!this.strPathSeparatorChar.Equals(path.Substring(path.Length - this.strPathSeparatorChar.Length)))
 						{
 
-							sbyte[] array = new sbyte[8191];
+							sbyte[] buffer = new sbyte[8191];
 
-							fileInputStream = new java.io.FileInputStream(str);
+							fileInputStream = new java.io.FileInputStream(path);
 
-							int num2;
-							while ((num2 = fileInputStream.read(array, 0, array.Length)) > 0)
+							int readCount;
+							while ((readCount = fileInputStream.read(buffer, 0, buffer.Length)) > 0)
 							{
 
-								zipOutputStream.write(array, 0, num2);
+								zipOutputStream.write(buffer, 0, readCount);
 							}
 
 							fileInputStream.close();
 
 							fileInputStream = null;
 
-							num++;
+							fileCount++;
 
 							// The count can go past the precomputed total, and ProgressBar.Value
 							// throws when set above Maximum.
-							if (num <= this.ProgressBar1.Maximum)
+							if (fileCount <= this.ProgressBar1.Maximum)
 							{
 
-								this.ProgressBar1.Value = num;
+								this.ProgressBar1.Value = fileCount;
 							}
 
 
-							this.Label1.Text = num + "/" + this.TotalFileNum;
+							this.Label1.Text = fileCount + "/" + this.TotalFileNum;
 						}
 
 						zipOutputStream.closeEntry();
@@ -809,7 +809,7 @@ namespace ZipCompress
 
 				fileOutputStream = null;
 
-				this.rVal.Clear();
+				this.fileList.Clear();
 
 				try
 				{
@@ -850,7 +850,7 @@ namespace ZipCompress
 				}
 
 				// ファイルサイズ取得
-				string text3 = String.Empty;
+				string fileSize = String.Empty;
 
 				DecimalFormat decimalFormat = new DecimalFormat("#####0.00");
 
@@ -862,14 +862,14 @@ namespace ZipCompress
 					// Integer division happens before the conversion to float, so the byte count
 					// is truncated to whole KB. For example, 5,000,000 bytes gives 4882 KB, which
 					// is at least 1024, so 4.77MB is shown.
-					float num3 = fileInfo.Length / 1024;
+					float kiloBytes = fileInfo.Length / 1024;
 
-					text3 = decimalFormat.format(num3) + "KB";
+					fileSize = decimalFormat.format(kiloBytes) + "KB";
 
-					if (num3 >= 1024f)
+					if (kiloBytes >= 1024f)
 					{
 
-						text3 = decimalFormat.format(num3 / 1024f) + "MB";
+						fileSize = decimalFormat.format(kiloBytes / 1024f) + "MB";
 					}
 				}
 				catch (System.Exception)
@@ -882,9 +882,9 @@ namespace ZipCompress
 
 				this.Label1.Text = String.Empty;
 
-				string text4 = "アルバムデータをzipファイルに圧縮保存しました。" + Environment.NewLine + Environment.NewLine + "(圧縮後のファイルサイズ・・・" + text3 + ")";
+				string message = "アルバムデータをzipファイルに圧縮保存しました。" + Environment.NewLine + Environment.NewLine + "(圧縮後のファイルサイズ・・・" + fileSize + ")";
 
-				MessageBox.Show(text4, "J# Zip圧縮", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+				MessageBox.Show(message, "J# Zip圧縮", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 
 				if (System.IO.File.Exists(this.zipFile))
 				{
@@ -903,14 +903,14 @@ namespace ZipCompress
 
 						System.Diagnostics.Process.Start("EXPLORER.EXE", directoryName);
 					}
-					catch (System.Exception ex4)
+					catch (System.Exception ex)
 					{
 
-						MessageBox.Show(ex4.Message, "J# Zip圧縮", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+						MessageBox.Show(ex.Message, "J# Zip圧縮", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 					}
 				}
 			}
-			catch (System.Exception ex5)
+			catch (System.Exception ex)
 			{
 
 				// Closes whatever is still open so the archive and the source files are not left
@@ -939,13 +939,13 @@ namespace ZipCompress
 					fileInputStream = null;
 				}
 
-				this.rVal.Clear();
+				this.fileList.Clear();
 
 				this.lblMessage.Visible = false;
 
 				this.ProgressBar1.Value = 0;
 
-				MessageBox.Show(ex5.Message, "J# Zip圧縮", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+				MessageBox.Show(ex.Message, "J# Zip圧縮", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 			}
 		}
 
@@ -1008,22 +1008,22 @@ namespace ZipCompress
 		private bool IsDriveReady(string TargetDirPath)
 		{
 
-			string str2 = TargetDirPath;
+			string dirPath = TargetDirPath;
 
-			if (!str2.Substring(str2.Length - this.strPathSeparatorChar.Length, this.strPathSeparatorChar.Length).Equals(this.strPathSeparatorChar))
+			if (!dirPath.Substring(dirPath.Length - this.strPathSeparatorChar.Length, this.strPathSeparatorChar.Length).Equals(this.strPathSeparatorChar))
 			{
 
-				str2 = str2 + this.strPathSeparatorChar;
+				dirPath = dirPath + this.strPathSeparatorChar;
 			}
 
 			bool result;
 
-			if (!this.GetDriveType(str2).Equals(System.IO.DriveType.Network))
+			if (!this.GetDriveType(dirPath).Equals(System.IO.DriveType.Network))
 			{
 
 				// ネットワークドライブの場合は準備一命なのでクエリしない
 				// クエリする
-				System.IO.DriveInfo driveInfo = new System.IO.DriveInfo(str2);
+				System.IO.DriveInfo driveInfo = new System.IO.DriveInfo(dirPath);
 
 				result = driveInfo.IsReady;
 			}
@@ -1089,31 +1089,31 @@ namespace ZipCompress
 		private int GetTotalFileNum(string strFolderPath)
 		{
 
-			var array = System.IO.Directory.GetDirectories(strFolderPath, "*", SearchOption.AllDirectories);
+			var directories = System.IO.Directory.GetDirectories(strFolderPath, "*", SearchOption.AllDirectories);
 
-			var array2 = System.IO.Directory.GetFiles(strFolderPath, "*", System.IO.SearchOption.TopDirectoryOnly);
+			var files = System.IO.Directory.GetFiles(strFolderPath, "*", System.IO.SearchOption.TopDirectoryOnly);
 
-			int num = 0;
+			int count = 0;
 
-			if (array2 != null)
+			if (files != null)
 			{
 
-				num += array2.Length;
+				count += files.Length;
 			}
 
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < directories.Length; i++)
 			{
 
-				array2 = System.IO.Directory.GetFiles(array[i], "*", System.IO.SearchOption.TopDirectoryOnly);
+				files = System.IO.Directory.GetFiles(directories[i], "*", System.IO.SearchOption.TopDirectoryOnly);
 
-				if (array2 != null)
+				if (files != null)
 				{
 
-					num += array2.Length;
+					count += files.Length;
 				}
 			}
 
-			return num;
+			return count;
 		}
 
 
@@ -1122,7 +1122,7 @@ namespace ZipCompress
 
 			System.Windows.Forms.FolderBrowserDialog folderBrowserDialog = new System.Windows.Forms.FolderBrowserDialog();
 
-			string text = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+			string startPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 
 			this.lblSelectedFolderPath.Text = String.Empty;
 
@@ -1131,28 +1131,28 @@ namespace ZipCompress
 
 				// The trailing separator is removed from the start folder before it is used as
 				// SelectedPath.
-				if (text.Substring(text.Length - this.strPathSeparatorChar.Length, this.strPathSeparatorChar.Length).Equals(this.strPathSeparatorChar))
+				if (startPath.Substring(startPath.Length - this.strPathSeparatorChar.Length, this.strPathSeparatorChar.Length).Equals(this.strPathSeparatorChar))
 				{
 
-					text = text.Substring(0, text.Length - this.strPathSeparatorChar.Length);
+					startPath = startPath.Substring(0, startPath.Length - this.strPathSeparatorChar.Length);
 				}
 
 				folderBrowserDialog.Description = "希望のﾌｫﾙﾀﾞｰ名をｸﾘｯｸして、ﾌｫﾙﾀﾞｰｱｲｺﾝをｵｰﾌﾟﾝ状態にし、[OK]を押してください";
 
 				folderBrowserDialog.RootFolder = Environment.SpecialFolder.Desktop;
 
-				folderBrowserDialog.SelectedPath = text;
+				folderBrowserDialog.SelectedPath = startPath;
 
 				folderBrowserDialog.ShowNewFolderButton = true;
 
 				if (folderBrowserDialog.ShowDialog(this).Equals(System.Windows.Forms.DialogResult.OK))
 				{
 
-					string text2 = folderBrowserDialog.SelectedPath;
+					string selectedPath = folderBrowserDialog.SelectedPath;
 
 					// A three-character path ending with a separator, such as a drive root, is
 					// rejected.
-					if (text2.Length == 3 && text2.Substring(text2.Length - this.strPathSeparatorChar.Length, this.strPathSeparatorChar.Length).Equals(this.strPathSeparatorChar))
+					if (selectedPath.Length == 3 && selectedPath.Substring(selectedPath.Length - this.strPathSeparatorChar.Length, this.strPathSeparatorChar.Length).Equals(this.strPathSeparatorChar))
 					{
 
 						// ドライブを選択した場合はNG
@@ -1165,13 +1165,13 @@ namespace ZipCompress
 
 					// The separator is added before the drive checks, so DriveInfo and Remove(0,
 					// length) in ZipCompress both see a folder path ending with it.
-					if (!text2.Substring(text2.Length - this.strPathSeparatorChar.Length, this.strPathSeparatorChar.Length).Equals(this.strPathSeparatorChar))
+					if (!selectedPath.Substring(selectedPath.Length - this.strPathSeparatorChar.Length, this.strPathSeparatorChar.Length).Equals(this.strPathSeparatorChar))
 					{
 
-						text2 = text2 + this.strPathSeparatorChar;
+						selectedPath = selectedPath + this.strPathSeparatorChar;
 					}
 
-					if (!this.IsDriveReady(text2))
+					if (!this.IsDriveReady(selectedPath))
 					{
 
 						// ドライブ未挿入の場合はNG
@@ -1182,7 +1182,7 @@ namespace ZipCompress
 						return;
 					}
 
-					if (!System.IO.Directory.Exists(text2))
+					if (!System.IO.Directory.Exists(selectedPath))
 					{
 
 						// Reconnect=TRUE等でネットワークドライブは接続はされている可能性はあるので再度チェックしてもNGならば
@@ -1193,11 +1193,11 @@ namespace ZipCompress
 						return;
 					}
 
-					this.emSrcFolderPath = text2;
+					this.emSrcFolderPath = selectedPath;
 
-					this.lblSelectedFolderPath.Text = "圧縮するフォルダ：" + Environment.NewLine + text2;
+					this.lblSelectedFolderPath.Text = "圧縮するフォルダ：" + Environment.NewLine + selectedPath;
 
-					this.TotalFileNum = this.GetTotalFileNum(text2);
+					this.TotalFileNum = this.GetTotalFileNum(selectedPath);
 				}
 				else
 				{
@@ -1226,31 +1226,31 @@ namespace ZipCompress
 			else
 			{
 
-				string text = this.emSrcFolderPath;
+				string parentFolderPath = this.emSrcFolderPath;
 
 				// The trailing separator is removed first, otherwise GetDirectoryName would return
 				// the folder itself instead of its parent.
-				if (text.Substring(text.Length - this.strPathSeparatorChar.Length, this.strPathSeparatorChar.Length).Equals(this.strPathSeparatorChar))
+				if (parentFolderPath.Substring(parentFolderPath.Length - this.strPathSeparatorChar.Length, this.strPathSeparatorChar.Length).Equals(this.strPathSeparatorChar))
 				{
 
-					text = text.Substring(0, text.Length - this.strPathSeparatorChar.Length);
+					parentFolderPath = parentFolderPath.Substring(0, parentFolderPath.Length - this.strPathSeparatorChar.Length);
 				}
 
-				text = System.IO.Path.GetDirectoryName(text);
+				parentFolderPath = System.IO.Path.GetDirectoryName(parentFolderPath);
 
 				DirectoryInfo directoryInfo = new DirectoryInfo(this.emSrcFolderPath);
 
-				string text2 = directoryInfo.Name + ".zip";
+				string zipFileName = directoryInfo.Name + ".zip";
 
 				var saveFileDialog = new System.Windows.Forms.SaveFileDialog();
 
-				saveFileDialog.InitialDirectory = text;
+				saveFileDialog.InitialDirectory = parentFolderPath;
 
 				saveFileDialog.Filter = "(*.zip)|*.zip";
 
 				saveFileDialog.DefaultExt = ".zip";
 
-				saveFileDialog.FileName = text2;
+				saveFileDialog.FileName = zipFileName;
 
 				saveFileDialog.FilterIndex = 1;
 
