@@ -595,13 +595,12 @@ namespace ZipCompress
 
 		/// <summary>
 		/// Converts to milliseconds since 1970-01-01 UTC, which ZipEntry.setTime expects.
-		/// 621355968000000000 is the tick count of that instant, and 10000 ticks make one
-		/// millisecond.
+		/// 621355968000000000 is the tick count of that instant.
 		/// </summary>
 		private long toEpochTime(DateTime dt)
 		{
 
-			double milliseconds = ((System.Convert.ToDouble(dt.ToUniversalTime().Ticks) - 621355968000000000) / 10000);
+			double milliseconds = ((System.Convert.ToDouble(dt.ToUniversalTime().Ticks) - 621355968000000000) / TimeSpan.TicksPerMillisecond);
 
 			return unchecked((long)milliseconds);
 		}
@@ -745,8 +744,7 @@ namespace ZipCompress
 
 						ZipEntry zipEntry = new ZipEntry(entryName);
 
-						// 8 is the DEFLATED method in java.util.zip.
-						zipEntry.setMethod(8);
+						zipEntry.setMethod(ZipEntry.DEFLATED);
 
 						zipEntry.setTime(this.toEpochTime(System.IO.File.GetLastWriteTime(path)));
 

@@ -92,6 +92,8 @@ namespace java.util.zip
 {
 	public class ZipEntry
 	{
+		public const int DEFLATED = 8;
+
 		internal string name;
 		internal int method = -1;
 		internal long time = -1;
